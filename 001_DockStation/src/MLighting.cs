@@ -252,6 +252,7 @@ public class MLighting : Module
     }
     public void Program_Restart(string programID)
     {
-
+        Program_Stop(programID);
+        Program_Play(programID);
     }
 }

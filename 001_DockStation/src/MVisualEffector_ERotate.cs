@@ -74,6 +74,7 @@ public class MVisualEffector_ERotate : MVisualEffector_Effect
 		showType = erotate.showType;
 		timeCount = erotate.timeCount;
 		timeOneCycle = erotate.timeOneCycle;
+		timePause = erotate.timePause;
 	}
 
 	protected override void Awake()

@@ -1,6 +1,10 @@
 using UnityEngine;
 
 public partial class ShadowProjector : MonoBehaviour {
+    Transform trm;
+    // Height above the parent, taken from the local position at Awake
+    float height;
+
     // Use this for initialization
     void Awake()
     {
