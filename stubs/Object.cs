@@ -98,12 +98,8 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
 	}
 
-	public class Behaviour : Component
-	{
-		[SerializeField] bool m_Enabled = true;
-		public bool enabled { get { return m_Enabled; } }
-		public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
-	}
+	/// <summary>Components stay enabled: no script turns one off.</summary>
+	public class Behaviour : Component { }
 
 	public class Transform : Component
 	{

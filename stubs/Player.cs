@@ -81,7 +81,7 @@ namespace UnityEngine
 		{
 			for (Transform t = target.transform; !(t is null); t = t.parent)
 			{
-				var handlers = t.gameObject.components.Where(c => c is T && (!(c is Behaviour b) || b.isActiveAndEnabled)).Cast<T>().ToList();
+				var handlers = t.gameObject.components.OfType<T>().ToList();
 				if (handlers.Count == 0) continue;
 				foreach (T h in handlers)
 				{
@@ -144,8 +144,7 @@ namespace UnityEngine
 			return rt;
 		}
 
-		static bool Enabled(Component c) { return !(c is Behaviour b) || b.enabled; }
-		static bool Live(Component c) { return c is MonoBehaviour && c.awoken && !c.destroyed && Enabled(c) && c.gameObject.activeInHierarchy; }
+		static bool Live(Component c) { return c is MonoBehaviour && c.awoken && !c.destroyed && c.gameObject.activeInHierarchy; }
 
 		static void Awaken(Component c)
 		{
@@ -159,10 +158,10 @@ namespace UnityEngine
 		static void Refresh(Component c)
 		{
 			if (!playing || !c.awoken || c.destroyed || !(c is MonoBehaviour)) return;
-			bool on = Enabled(c) && c.gameObject.activeInHierarchy;
+			bool on = c.gameObject.activeInHierarchy;
 			if (on == c.enabledNow) return;
 			c.enabledNow = on;
-			if (!c.gameObject.activeInHierarchy) StopCoroutines(c, null);
+			if (!on) StopCoroutines(c, null);
 			Messages.Send(c, on ? "OnEnable" : "OnDisable");
 		}
 
