@@ -48,6 +48,7 @@ namespace Example
 			var joystick = Kit.Add<MInputDevice_JoyPad>(Kit.Picture(screenGame, "Joystick").gameObject);
 			joystick.axisX = "yaw";
 			joystick.vertical = false;
+			joystick.autoback = true;
 			Kit.Add<MInputDevice_Button>(Kit.Picture(screenGame, "BtnGas").gameObject).axisName = "deep";
 			var throttle = Kit.Add<MInputDevice_Scrollbar>(Kit.Node("Throttle", screenGame));
 			throttle.axisName = "deep";

@@ -5,7 +5,8 @@
  * standard output.
  *   wait S                 run S seconds of frames
  *   click NAME             pointer down, up and click on the active object NAME
- *   press NAME / release NAME   pointer down or up alone
+ *   press NAME             pointer down alone
+ *   release NAME           pointer up, then the click if NAME was pressed
  *   drag NAME DX DY        drag the pressed object by DX, DY pixels from where it was pressed
  *   value NAME V           set a Toggle (0 or 1) or Scrollbar (0..1) as a hand would
  *   key KEY                the key (a KeyCode name) is down during the next frame, which runs
@@ -119,12 +120,15 @@ namespace Example
 			Toggle toggle = go.GetComponent<Toggle>();
 			Scrollbar scrollbar = go.GetComponent<Scrollbar>();
 			if (!toggle && !scrollbar) throw new ArgumentException(go.name + " is neither a toggle nor a scrollbar");
-			try
+			Player.Deliver(() =>
 			{
-				if (toggle) toggle.isOn = value != 0;
-				else scrollbar.value = value;
-			}
-			catch (Exception e) { Debug.LogException(e); }
+				try
+				{
+					if (toggle) toggle.isOn = value != 0;
+					else scrollbar.value = value;
+				}
+				catch (Exception e) { Debug.LogException(e); }
+			});
 		}
 
 		void Show(string prefix)

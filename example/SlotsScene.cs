@@ -25,9 +25,10 @@ namespace Example
 			Kit.Module<MMoreGames>().account = "Example Studio";
 			Kit.Module<MSimple>();
 
-			Effect<MVisualEffector_EPuls>(effector, "launch", "curveSize", Kit.Curve(0, 1, 0.5f, 1.2f, 1, 1), "showType", 2, "timeCount", 2f, "timeOneCycle", 0.4f, "timePause", 0.1f);
+			Effect<MVisualEffector_ERotate>(effector, "launch", "rotateAxis", new Vector3(0, 1, 0), "showType", 2, "timeCount", 2f, "timeOneCycle", 0.4f, "timePause", 0.1f);
 			Effect<MVisualEffector_EPuls>(effector, "win", "curveSize", Kit.Curve(0, 1, 0.5f, 1.15f, 1, 1), "timeOneCycle", 0.6f, "timePause", 0.2f);
-			Effect<MVisualEffector_ERotate>(effector, "redline_show", "rotateAxis", new Vector3(1, 0, 0), "showType", 2, "timeCount", 2f, "timeOneCycle", 0.25f, "timePause", 0.25f);
+			// The red line waits at width 0; while shown it pulses between full width (zeroSize) and 0.7 of it.
+			Effect<MVisualEffector_EPuls>(effector, "redline_show", "curveSize", Kit.Curve(0, 0, 0.5f, 0.3f, 1, 0), "zeroSize", Vector3.one, "timeOneCycle", 0.8f);
 			Effect<MVisualEffector_EPuls>(effector, "redline_hide", "curveSize", Kit.Curve(0, 1, 1, 0), "showType", 2, "timeCount", 1f, "timeOneCycle", 0.3f);
 
 			var sound = Kit.Add<SoundManager>(new GameObject("SoundManager"));
@@ -74,8 +75,8 @@ namespace Example
 				Kit.Btn(lobby, "BtnGameset 1", () => slots.BtnChoiseGameinLobby_Click(1)).gameObject
 			});
 			slots.imgBonusBar = Kit.Picture(lobby, "BonusBar");
-			slots.txtBonusLastTime = Kit.Label(lobby, "BonusTime");
 			var bonusWait = Kit.Label(lobby, "BonusWait", "Next bonus soon").gameObject;
+			slots.txtBonusLastTime = Kit.Label(bonusWait.transform, "BonusTime");
 			var bonusReady = Kit.Node("BonusReady", lobby);
 			slots.btnGetBonus = Kit.Btn(bonusReady.transform, "BtnBonus", slots.PickUpBonus);
 			slots.goBonus = new[] { bonusWait, bonusReady };

@@ -4,6 +4,8 @@
  * FixedUpdate, Update, LateUpdate, coroutines, invokes and the deferred destroys on simulated time
  * (60 frames a second). Player is the small API a host calls: start play, run frames, deliver
  * pointer, key and trigger events, call a script's method by name as the editor does, and quit.
+ * Pointer and trigger events come as part of the last frame: what their handlers destroy is gone
+ * when the call returns, as at a frame's end.
  */
 using System;
 using System.Collections;
@@ -36,37 +38,56 @@ namespace UnityEngine
 
 		public static void PointerDown(GameObject target)
 		{
-			var data = new PointerEventData { position = target.transform.position };
-			data.pressPosition = data.position;
-			pressed[target] = data;
-			Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
+			Deliver(() =>
+			{
+				var data = new PointerEventData { position = target.transform.position };
+				data.pressPosition = data.position;
+				pressed[target] = data;
+				Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
+			});
 		}
+		/// <summary>Lifts the pointer; as the event system does, a pressed object then gets the click.</summary>
 		public static void PointerUp(GameObject target)
 		{
-			var data = Pressed(target);
-			pressed.Remove(target);
-			Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
+			Deliver(() =>
+			{
+				bool wasPressed = pressed.ContainsKey(target);
+				var data = Pressed(target);
+				pressed.Remove(target);
+				Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
+				if (wasPressed) Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));
+			});
 		}
 		public static void Click(GameObject target)
 		{
 			PointerDown(target);
-			var data = Pressed(target);
 			PointerUp(target);
-			Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));
 		}
 		/// <summary>Moves the pointer that pressed the target to delta pixels from where it was pressed.</summary>
 		public static void Drag(GameObject target, Vector2 delta)
 		{
-			var data = Pressed(target);
-			data.position = data.pressPosition + delta;
-			Send<IDragHandler>(target, h => h.OnDrag(data));
+			Deliver(() =>
+			{
+				var data = Pressed(target);
+				data.position = data.pressPosition + delta;
+				Send<IDragHandler>(target, h => h.OnDrag(data));
+			});
 		}
 		/// <summary>The physics' part: mover enters trigger's collider; both sides get OnTriggerEnter.</summary>
 		public static void TriggerEnter(GameObject mover, GameObject trigger)
 		{
-			Collider moverCollider = mover.GetComponent<Collider>(), triggerCollider = trigger.GetComponent<Collider>();
-			foreach (var c in mover.components.OfType<MonoBehaviour>().ToList()) Messages.Send(c, "OnTriggerEnter", triggerCollider);
-			foreach (var c in trigger.components.OfType<MonoBehaviour>().ToList()) Messages.Send(c, "OnTriggerEnter", moverCollider);
+			Deliver(() =>
+			{
+				Collider moverCollider = mover.GetComponent<Collider>(), triggerCollider = trigger.GetComponent<Collider>();
+				foreach (var c in mover.components.OfType<MonoBehaviour>().ToList()) Messages.Send(c, "OnTriggerEnter", triggerCollider);
+				foreach (var c in trigger.components.OfType<MonoBehaviour>().ToList()) Messages.Send(c, "OnTriggerEnter", moverCollider);
+			});
+		}
+		/// <summary>Runs the host's input, such as a hand moving a toggle, inside the last frame, whose end then destroys.</summary>
+		public static void Deliver(Action input)
+		{
+			input();
+			World.FlushDestroys();
 		}
 		/// <summary>Calls a method by name, private ones included, as the editor calls Reset and context menus.</summary>
 		public static object Call(Object target, string method, params object[] args) { return Messages.Send(target, method, args); }
@@ -302,7 +323,7 @@ namespace UnityEngine
 			return false;
 		}
 
-		static void FlushDestroys()
+		internal static void FlushDestroys()
 		{
 			while (toDestroy.Count > 0)
 			{

@@ -111,13 +111,13 @@ namespace Tests
 				Assert.Equal(Vector3.one, first.transform.localScale);
 				play.Do("wait 0.1");
 				Assert.Null(first.GetComponent<MVisualEffector_EPuls>());
-				Assert.Equal(1, effector.AddEffect(first, "launch"));
+				Assert.Equal(1, effector.AddEffect(first, "redline_hide"));
 
 				ended = false;
 				effector.AddCallbackToEffect(1, () => ended = true);
-				play.Do("wait 0.9");
+				play.Do("wait 0.25");
 				Assert.False(ended);
-				play.Do("wait 0.2");
+				play.Do("wait 0.1");
 				Assert.True(ended);
 				Assert.Equal(Vector3.one, first.transform.localScale);
 			}
@@ -125,8 +125,8 @@ namespace Tests
 
 		static float Turned(Transform t)
 		{
-			float x = t.localEulerAngles.x;
-			return Mathf.Min(x, 360 - x);
+			float y = t.localEulerAngles.y;
+			return Mathf.Min(y, 360 - y);
 		}
 
 		[Fact]
@@ -136,10 +136,10 @@ namespace Tests
 			{
 				play.Do("wait 7");
 				var target = Find("BonusInfo").transform;
-				Module<MVisualEffector>().AddEffect(target.gameObject, "redline_show");
-				play.Do("wait 0.15");
-				Assert.True(Turned(target) > 1);
+				Module<MVisualEffector>().AddEffect(target.gameObject, "launch");
 				play.Do("wait 0.2");
+				Assert.True(Turned(target) > 1);
+				play.Do("wait 0.25");
 				Assert.True(Turned(target) < 0.01f);
 				play.Do("wait 0.25");
 				Assert.True(Turned(target) > 1);

@@ -72,7 +72,6 @@ namespace Tests
 				play.Do("click BtnBack");
 				Assert.Equal("Screen 0", play.Screen);
 				Assert.Equal(3, play.Log.Count(l => l.StartsWith("Log: Advertisement.Show")));
-				play.Do("wait 0.1");
 				Assert.Empty(Object.FindObjectsOfType<CarController>());
 			}
 		}
@@ -104,8 +103,11 @@ namespace Tests
 				play.Do("value Throttle 0.5", "press Joystick", "drag Joystick 150 0", "wait 0.5", "release Joystick");
 				Assert.Equal(75, Find("Joystick").GetComponent<RectTransform>().anchoredPosition.x);
 				Assert.Equal((yaw + 50) % 360, car.eulerAngles.y, 1);
-				play.Do("press Joystick", "drag Joystick -75 0");
-				Assert.Equal(0, Module<MInputManager>().GetAxis("yaw"));
+				play.Do("wait 2");
+				Assert.Equal(0, Find("Joystick").GetComponent<RectTransform>().anchoredPosition.x);
+				yaw = car.eulerAngles.y;
+				play.Do("wait 1");
+				Assert.Equal(yaw, car.eulerAngles.y);
 
 				start = car.position;
 				forward = car.forward;
@@ -140,14 +142,16 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Pressing_a_button_shrinks_it_and_releasing_restores_it()
+		public void Pressing_a_button_shrinks_it_and_releasing_restores_it_and_clicks()
 		{
 			using (var play = Football())
 			{
+				var button = Find("MM btnStart").transform;
 				play.Do("press MM btnStart");
-				Assert.Equal(new Vector3(0.8f, 0.8f, 1), Find("MM btnStart").transform.localScale);
+				Assert.Equal(new Vector3(0.8f, 0.8f, 1), button.localScale);
 				play.Do("release MM btnStart");
-				Assert.Equal(Vector3.one, Find("MM btnStart").transform.localScale);
+				Assert.Equal(Vector3.one, button.localScale);
+				Assert.Equal("Screen 1", play.Screen);
 			}
 		}
 

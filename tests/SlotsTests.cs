@@ -34,6 +34,7 @@ namespace Tests
 				Assert.Equal("1.000", play.Text("Money"));
 				Assert.Equal("<size=35>1</size> УРОВЕНЬ", play.Text("Level"));
 				Assert.False(Find("BonusWait"));
+				Assert.Null(play.Text("BonusTime"));
 				play.Do("click BtnBonus");
 				Assert.Equal("1.050", play.Text("Money"));
 				Assert.Equal("+50", play.Text("FlowingText(Clone)"));
@@ -80,7 +81,7 @@ namespace Tests
 			using (var play = Slots())
 			{
 				play.Do("wait 7", "click BtnGameset 1");
-				Assert.NotNull(Find("BtnGameset 1").GetComponent<MVisualEffector_EPuls>());
+				Assert.NotNull(Find("BtnGameset 1").GetComponent<MVisualEffector_ERotate>());
 				Assert.Equal("Screen 0", play.Screen);
 				play.Do("wait 1.1");
 				Assert.Equal("Screen 1", play.Screen);
@@ -122,7 +123,7 @@ namespace Tests
 				Assert.Equal("autospin", Find("BtnSpin").GetComponent<Image>().sprite.name);
 				play.WaitFor(() => !roulette.isSpin, 120);
 				play.WaitFor(() => roulette.isSpin, 3);
-				play.Do("click BtnSpin", "click BtnSpin");
+				play.Do("click BtnSpin");
 				Assert.False(roulette.autoSpinEnabled);
 				play.WaitFor(() => !roulette.isSpin, 120);
 				play.Do("wait 3");
@@ -222,6 +223,24 @@ namespace Tests
 		}
 
 		const string Plain = "good_1 good_2 good_3 good_1 good_2";
+
+		[Fact]
+		public void The_red_line_widens_after_a_win_and_the_next_spin_hides_it()
+		{
+			using (var play = InRoulette())
+			{
+				var line = Find("RedWinLine").transform;
+				Assert.Equal(0, line.localScale.x);
+				Arrange(TheRoulette(), Plain + "| simple_1 simple_1 simple_1 simple_2 simple_3 |" + Plain);
+				for (int i = 0; i < 3; i++)
+				{
+					play.Do("wait 0.3");
+					Assert.True(line.localScale.x > 0.6f);
+				}
+				play.Do("click BtnSpin");
+				Assert.Equal(0, line.localScale.x);
+			}
+		}
 
 		[Fact]
 		public void The_win_counts_lines_with_wilds_and_pays_bonus_big_win_five_of_a_kind_and_free_spins()

@@ -74,6 +74,7 @@ public class MInputDevice_JoyPad : MInputDeviceBase, IPointerDownHandler, IPoint
             if (Vector2.Distance(rect.anchoredPosition, target) < 0.01f)
             {
                 rect.anchoredPosition = target;
+                onMovie(target / radius);
                 smoothGo = false;
                 onEnd();
             }
