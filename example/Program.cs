@@ -76,12 +76,10 @@ namespace Example
 					Player.PointerUp(Find(arg));
 					break;
 				case "drag":
-					if (words.Length < 3) throw new ArgumentException("usage: drag NAME DX DY");
-					Player.Drag(Find(string.Join(" ", words.Take(words.Length - 2))), new Vector2(Number(words[words.Length - 2]), Number(words[words.Length - 1])));
+					Player.Drag(FindBefore(words, 2, "drag NAME DX DY"), new Vector2(Number(words[words.Length - 2]), Number(words[words.Length - 1])));
 					break;
 				case "value":
-					if (words.Length < 2) throw new ArgumentException("usage: value NAME V");
-					SetValue(Find(string.Join(" ", words.Take(words.Length - 1))), Number(words[words.Length - 1]));
+					SetValue(FindBefore(words, 1, "value NAME V"), Number(words[words.Length - 1]));
 					break;
 				case "key":
 					KeyCode key;
@@ -113,6 +111,13 @@ namespace Example
 			GameObject go = GameObject.Find(name);
 			if (!go) throw new ArgumentException("no active object named " + name);
 			return go;
+		}
+
+		/// <summary>The object named by the words before the last count ones, which are numbers.</summary>
+		static GameObject FindBefore(string[] words, int count, string usage)
+		{
+			if (words.Length <= count) throw new ArgumentException("usage: " + usage);
+			return Find(string.Join(" ", words.Take(words.Length - count)));
 		}
 
 		static void SetValue(GameObject go, float value)

@@ -239,7 +239,7 @@ namespace UnityEngine
 
 		internal static void Frame()
 		{
-			// What the host's input destroyed goes before the frame, as if that input came within the last one.
+			// What a direct call between frames destroyed goes before the frame, as if that call came within the last one.
 			FlushDestroys();
 			frame++;
 			time += 1.0 / Player.FramesPerSecond;

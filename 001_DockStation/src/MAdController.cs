@@ -16,11 +16,6 @@ public class MAdController : DockStation.Module
 	public string placementInterstitial = "video";
 	public string placementRewarded = "rewardedVideo";
 
-	protected override void Awake()
-	{
-		base.Awake();
-	}
-
 	/// <summary>
 	/// Показать рекламу: пропускаемую или досматриваемую до конца
 	/// </summary>

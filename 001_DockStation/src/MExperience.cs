@@ -17,11 +17,6 @@ public class MExperience : DockStation.Module
 
 	int fullExp;
 
-	protected override void Awake()
-	{
-		base.Awake();
-	}
-
 	public int GetLevel()
 	{
 		int level = 1;
