@@ -18,6 +18,7 @@ namespace UnityEngine
 		public void StopAllCoroutines() { World.StopCoroutines(this, null); }
 		public void Invoke(string methodName, float time) { World.Invoke(this, methodName, time); }
 		public void CancelInvoke(string methodName) { World.CancelInvoke(this, methodName); }
+		public void CancelInvoke() { World.CancelInvoke(this, null); }
 		public static void print(object message) { Debug.Log(message); }
 	}
 

@@ -3,7 +3,8 @@
  * (written to standard error with its level), Gizmos (draws nothing), Application (Quit ends the
  * host after the frame, OpenURL is logged, internetReachability asks this machine), PlayerPrefs
  * (kept in a file in the current folder, written by Save), Resources (PNG files below the
- * Resources folder beside the program) and the script attributes.
+ * Resources folder beside the program, named with '/' as players on every system take them) and
+ * the script attributes.
  */
 using System;
 using System.Collections.Generic;
@@ -125,7 +126,7 @@ namespace UnityEngine
 
 		static string PathOf(string path)
 		{
-			return Path.Combine(AppContext.BaseDirectory, "Resources", path.Replace('\\', '/'));
+			return Path.Combine(AppContext.BaseDirectory, "Resources", path);
 		}
 		/// <summary>The same file gives the same asset, as the engine's loaded assets do.</summary>
 		static Object LoadFile(string file)

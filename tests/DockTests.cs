@@ -50,6 +50,25 @@ namespace Tests
 		}
 
 		[Fact]
+		public void Modules_that_register_after_the_dock_started_are_initialized_next_frame_and_replace_destroyed_ones()
+		{
+			using (new Play(() =>
+			{
+				new GameObject("Dock").AddComponent<Dock>();
+				Kit.Module<MSimple>();
+			}))
+			{
+				Object.Destroy(Module<MSimple>().gameObject);
+				Player.Frame();
+				var simple = Kit.Module<MSimple>();
+				var late = Kit.Module<MWithOptions>();
+				Assert.Same(simple, Module<MSimple>());
+				Player.Frame();
+				Assert.True(late.Has<MSimple>());
+			}
+		}
+
+		[Fact]
 		public void Optional_modules_never_fail_initialization_and_lookups_take_exact_types()
 		{
 			MWithOptions module = null;
@@ -99,6 +118,14 @@ namespace Tests
 			{
 				play.Do("click MM btnExit");
 				Assert.True(Player.QuitRequested);
+			}
+			using (var play = new Play(() => MenuScene(0)))
+			{
+				var shown = new MScreensSwitcher.ScreenSet(Find("Screen 0"), 0);
+				Module<MScreensSwitcher>().onScreen_Change += s => shown = s;
+				play.Do("click MM btnStart");
+				Assert.Equal(1, shown.index);
+				Assert.Null(shown.gameObject);
 			}
 		}
 

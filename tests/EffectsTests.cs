@@ -86,6 +86,13 @@ namespace Tests
 				Assert.Equal(programs - 1, lighting.GetComponents<MLighting_Program>().Length);
 				lighting.Program_SetToGroup("nothing", "on");
 				Assert.Contains("Error: Module MLighting: Lighting Group with name \"nothing\" is not exist!", play.Log);
+
+				var lamp = new GameObject("Lamp").AddComponent<MLighting_Flashlight_Image>();
+				Assert.Equal(Color.black, lamp.GetComponent<UnityEngine.UI.Image>().color);
+				var particles = new GameObject("Particles").AddComponent<ParticleSystem>();
+				particles.Play();
+				particles.gameObject.AddComponent<MLighting_Flashlight_ParticleSystem>();
+				Assert.False(particles.isPlaying);
 			}
 		}
 
@@ -127,6 +134,33 @@ namespace Tests
 		{
 			float y = t.localEulerAngles.y;
 			return Mathf.Min(y, 360 - y);
+		}
+
+		[Fact]
+		public void A_rotation_template_that_pauses_on_start_stays_still_and_its_copies_pause_before_turning()
+		{
+			GameObject effects = null, target = null;
+			using (var play = new Play(() =>
+			{
+				new GameObject("Dock").AddComponent<Dock>();
+				effects = Example.Kit.Module<MVisualEffector>().gameObject;
+				var rotate = Example.Kit.Add<MVisualEffector_ERotate>(effects);
+				rotate.idSetting = "turn";
+				Example.Kit.Set(rotate, "rotateAxis", Vector3.up);
+				Example.Kit.Set(rotate, "timeOneCycle", 0.4f);
+				Example.Kit.Set(rotate, "timePause", 0.5f);
+				Example.Kit.Set(rotate, "pauseOnStart", true);
+				target = new GameObject("Target");
+			}))
+			{
+				play.Do("wait 1");
+				Assert.Equal(Quaternion.identity, effects.transform.localRotation);
+				Module<MVisualEffector>().AddEffect(target, "turn");
+				play.Do("wait 0.3");
+				Assert.True(Turned(target.transform) < 0.01f);
+				play.Do("wait 0.4");
+				Assert.True(Turned(target.transform) > 1);
+			}
 		}
 
 		[Fact]

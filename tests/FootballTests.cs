@@ -77,6 +77,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void A_goal_just_before_the_time_runs_out_leaves_one_ball_and_one_team_set_after_the_timeout()
+		{
+			using (var play = Started())
+			{
+				play.Do("wait 58", "enter Ball(Clone), Gate 1", "wait 4.1");
+				Assert.Equal("Screen 2", play.Screen);
+				Assert.Null(play.Text("GoalText"));
+				Assert.Equal(4, Object.FindObjectsOfType<CarController>().Length);
+				Assert.Single(Object.FindObjectsOfType<Game_CarsFootball.Ball>());
+			}
+		}
+
+		[Fact]
 		public void The_ball_reports_the_index_of_the_gate_it_enters_and_nothing_else()
 		{
 			using (var play = Started())
@@ -108,6 +121,9 @@ namespace Tests
 				yaw = car.eulerAngles.y;
 				play.Do("wait 1");
 				Assert.Equal(yaw, car.eulerAngles.y);
+				Find("Joystick").GetComponent<MInputDevice_JoyPad>().smoothback = false;
+				play.Do("press Joystick", "drag Joystick 150 0", "release Joystick");
+				Assert.Equal(0, Module<MInputManager>().GetAxis("yaw"));
 
 				start = car.position;
 				forward = car.forward;

@@ -11,7 +11,7 @@ namespace Tests
 {
 	public class SlotsTests
 	{
-		const string Badges = @"MGame_Slots\badge sprites\";
+		const string Badges = "MGame_Slots/badge sprites/";
 
 		static Roulette TheRoulette() { return (Roulette)Example.Kit.Get(Module<MGame_Slots>(), "roulette"); }
 
@@ -89,7 +89,7 @@ namespace Tests
 				Assert.Equal("Screen 2", play.Screen);
 				Assert.True(Find("BtnLobby"));
 				var sprites = Resources.LoadAll<Sprite>(Badges + "fruit shoot");
-				Assert.Same(Resources.Load<Sprite>(Badges + @"fruit shoot\back"), Find("RouletteBack").GetComponent<Image>().sprite);
+				Assert.Same(Resources.Load<Sprite>(Badges + "fruit shoot/back"), Find("RouletteBack").GetComponent<Image>().sprite);
 				var roulette = TheRoulette();
 				Assert.All(roulette.wheels.SelectMany(w => w.lstBadges), b => Assert.Contains(b.img.sprite, sprites));
 				Assert.Equal(("5", "45", "9", "0"), (play.Text("Bet"), play.Text("TotalBet"), play.Text("Lines"), play.Text("Win")));
@@ -128,6 +128,13 @@ namespace Tests
 				play.WaitFor(() => !roulette.isSpin, 120);
 				play.Do("wait 3");
 				Assert.False(roulette.isSpin);
+
+				play.Do("press BtnSpin", "wait 1.1", "release BtnSpin");
+				play.WaitFor(() => !roulette.isSpin, 120);
+				play.Do("click BtnLobby", "wait 3");
+				Assert.Equal("Screen 0", play.Screen);
+				Assert.False(roulette.isSpin);
+				Assert.DoesNotContain(play.Log, l => l.StartsWith("Error: Module MLighting"));
 			}
 		}
 
@@ -214,7 +221,7 @@ namespace Tests
 				for (int x = 0; x < 5; x++)
 				{
 					var badge = roulette.wheels[x].lstBadges[roulette.firstActiveIndex + y];
-					badge.img.sprite = Resources.Load<Sprite>(Badges + @"drunky monkey\" + cells[y][x]);
+					badge.img.sprite = Resources.Load<Sprite>(Badges + "drunky monkey/" + cells[y][x]);
 					badge.badgeType = (Roulette.BadgeType)Enum.Parse(typeof(Roulette.BadgeType), cells[y][x].Split('_')[0]);
 				}
 			roulette.SetLines(2);

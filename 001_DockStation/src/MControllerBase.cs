@@ -54,6 +54,7 @@ public class MControllerBase : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		mInputManager.UnsubscribeController(this);
+		if (mInputManager)
+			mInputManager.UnsubscribeController(this);
 	}
 }

@@ -315,6 +315,9 @@ public class MGame_CarsFootball : MGame
 
 	void StartTimeout ()
 	{
+		// A goal's reset still waiting would bring its own ball and cars beside the timeout's.
+		StopCoroutine ("GoalReset");
+		txtGoal.gameObject.SetActive (false);
 		StartCoroutine ("TimeOut");
 	}
 

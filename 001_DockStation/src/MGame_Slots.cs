@@ -109,7 +109,7 @@ public class MGame_Slots : DockStation.Module
     [System.Serializable]
     public class Roulette
     {
-        const string BadgeSpritesPath = @"MGame_Slots\badge sprites\";
+        const string BadgeSpritesPath = "MGame_Slots/badge sprites/";
         const int bonusKoef = 5;
         int freeSpins = 0;
 
@@ -278,8 +278,8 @@ public class MGame_Slots : DockStation.Module
             }
 
             LadeBadgesForCurrentGameset();
-            imgRouletteBack.sprite = Resources.Load<Sprite>(BadgeSpritesPath + currentGameset.BadgeSpritesGamesetPath + @"\back");
-            imgRouletteSticks.sprite = Resources.Load<Sprite>(BadgeSpritesPath + currentGameset.BadgeSpritesGamesetPath + @"\sticks");
+            imgRouletteBack.sprite = Resources.Load<Sprite>(BadgeSpritesPath + currentGameset.BadgeSpritesGamesetPath + "/back");
+            imgRouletteSticks.sprite = Resources.Load<Sprite>(BadgeSpritesPath + currentGameset.BadgeSpritesGamesetPath + "/sticks");
 
             imgRouletteSticks.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, imgRouletteSticks.sprite.textureRect.width);
 
@@ -1841,6 +1841,7 @@ public class MGame_Slots : DockStation.Module
     void OnCloseCurrentRouletteSession()
     {
         StopAllCoroutines();
+        CancelInvoke();
 
         requiredModule<MLighting>().Program_Stop(rlp_current);                  // для закрытия лампочек в рулетке
 

@@ -48,7 +48,10 @@ public class MInputDevice_JoyPad : MInputDeviceBase, IPointerDownHandler, IPoint
                 smoothGo = true;
             }
             else
+            {
                 rect.anchoredPosition = Vector2.zero;
+                onMovie(Vector2.zero);
+            }
         }
         else onEnd();
     }

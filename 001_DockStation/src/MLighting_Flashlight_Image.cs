@@ -26,9 +26,9 @@ public class MLighting_Flashlight_Image : MLighting_Flashlight
 
     protected override void Awake ()
     {
-        base.Awake ();
-
         if (!img) img = GetComponent<Image>();
+
+        base.Awake ();
     }
 
     // Установите значения по умолчанию, которые будут использоваться, если конфигурация не выбрана, или при добавлении компонента

@@ -69,7 +69,8 @@ public class MLighting_Flashlight_Moving : MLighting_Flashlight
     {
         for (int i = 0; i < objPoints.Count; i++)
         {
-            point[i] = objPoints[i].localPosition;
+            if (i < point.Count) point[i] = objPoints[i].localPosition;
+            else point.Add(objPoints[i].localPosition);
         }
     }
 

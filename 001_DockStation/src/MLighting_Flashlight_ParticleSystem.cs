@@ -29,10 +29,10 @@ public class MLighting_Flashlight_ParticleSystem : MLighting_Flashlight
 
     protected override void Awake()
     {
-        base.Awake();
-
         if (!ps)
             ps = GetComponentInChildren<ParticleSystem>();
+
+        base.Awake();
     }
 
     // Установите значения по умолчанию, которые будут использоваться, если конфигурация не выбрана, или при добавлении компонента

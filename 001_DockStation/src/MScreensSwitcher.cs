@@ -232,6 +232,6 @@ public class MScreensSwitcher : DockStation.Module
 			goScreen[number].SetActive(true);
 
 		if (onScreen_Change != null) 
-			onScreen_Change(new ScreenSet(goScreen[number], number));
+			onScreen_Change(new ScreenSet(goScreen.Length > number ? goScreen[number] : null, number));
 	}
 }

@@ -75,12 +75,15 @@ public class MVisualEffector_ERotate : MVisualEffector_Effect
 		timeCount = erotate.timeCount;
 		timeOneCycle = erotate.timeOneCycle;
 		timePause = erotate.timePause;
+		pauseOnStart = erotate.pauseOnStart;
+		// Awake ran before the import, so the template's pause before the first turn starts here.
+		if (pauseOnStart) InitiatePause();
 	}
 
 	protected override void Awake()
 	{
 		base.Awake();
-		if (pauseOnStart)
+		if (pauseOnStart && state == EffectState.effect)
 		{
 			InitiatePause();
 		}

@@ -69,6 +69,7 @@ public class PopupSystem : MonoBehaviour
         {
             Destroy(go);
         }
+        lstGO2Destroy.Clear();
         SetCashFlow(false);
         inst.lstToDo.Clear();
     }

@@ -29,7 +29,7 @@ public class PulsSizeUp : MonoBehaviour
         {
             normlSize = transform.localScale;
         }
-        bigSize = Vector3.one * pulsSize;
+        bigSize = normlSize * pulsSize;
     }
 
     // Update is called once per frame

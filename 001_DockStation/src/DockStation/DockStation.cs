@@ -4,6 +4,8 @@
  * them only after all have finished. Lookups by type go through a static instance, so the Dock's
  * Awake must run before any module's Awake. The file also holds small helpers: a serializable min
  * and max pair, random ranges over it and a minutes-and-seconds formatter.
+ * Modules that register after that Start, such as a newly loaded scene's, are initialized and
+ * launched together on the next frame.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -25,11 +27,18 @@ namespace DockStation
 		/// </summary>
 		List<Module> lstModules;
 		/// <summary>
+		/// Модули, зарегистрированные после запуска (например, из новой сцены); запускаются в следующем кадре
+		/// </summary>
+		List<Module> lstLateModules = new List<Module>();
+		bool bLaunched = false;
+		/// <summary>
 		/// регистрация модуля
 		/// </summary>
 		/// <param name="module"></param>
 		public static void RegistrateModule(Module module)
 		{
+			// Modules destroyed with an earlier scene are dropped, so lookups find the new ones.
+			init.lstModules.RemoveAll(item => item == null);
 			// Rejects the same instance twice, but a second instance of an already registered type
 			// is accepted.
 			if(init.lstModules.Contains(module))
@@ -38,6 +47,8 @@ namespace DockStation
 				return;
 			}
 			init.lstModules.Add(module);
+			if (init.bLaunched)
+				init.lstLateModules.Add(module);
 		}
 		/// <summary>
 		/// Проверка есть ли модуль на борту
@@ -79,6 +90,20 @@ namespace DockStation
 			// rely on other modules being set up.
 			InitializeModules();
 			LaunchModules();
+			bLaunched = true;
+		}
+		/// <summary>
+		/// Запуск модулей, зарегистрированных после Start, когда их Awake уже прошли
+		/// </summary>
+		private void Update()
+		{
+			if (lstLateModules.Count == 0) return;
+			List<Module> lstNew = lstLateModules.FindAll(item => item != null);
+			lstLateModules.Clear();
+			foreach (var item in lstNew)
+				item.InitializeModule();
+			foreach (var item in lstNew)
+				item.LaunchModule();
 		}
 
 		#region Availabled after Awake
