@@ -73,16 +73,16 @@ public class MGame_CarsFootball : MGame
 
 	protected override bool Initialization ()
 	{
-		bool instatiated = base.Initialization ();
+		bool result = base.Initialization ();
 
-		instatiated &= TryDetermPlayerTeam ();
+		result &= TryDetermPlayerTeam ();
 
 		cameraFollow = FindObjectOfType<SmoothCameraWithBumper> ();
 
 		if (speedometr == null){
 			speedometr = FindObjectOfType<Speedometr> ();
 		}
-		return instatiated;
+		return result;
 	}
 
 	public override void LaunchModule ()
@@ -116,7 +116,7 @@ public class MGame_CarsFootball : MGame
 
 	bool TryDetermPlayerTeam ()
 	{
-		bool instatiated = true;
+		bool result = true;
 
 		if (teamPositions.Length > 0) {
 			curPlayerTeam = (indexOfPlayerTeam >= 0 && indexOfPlayerTeam < teamPositions.Length) ? (indexOfPlayerTeam) : (Random.Range (0, teamPositions.Length));
@@ -126,25 +126,25 @@ public class MGame_CarsFootball : MGame
 		} else {
 			Debug.LogError ("Недостаточно команд!");
 
-			instatiated = false;
+			result = false;
 		}
 
-		return instatiated;
+		return result;
 	}
 
 	bool TryDetermPlayerPlaceInTeam ()
 	{
-		bool instatiated = true;
+		bool result = true;
 
 		if (teamPositions [curPlayerTeam].startPosition.Length > 0) {
 			curPlayerPosIndex = (IndexOfPlayerPosition >= 0 && IndexOfPlayerPosition < teamPositions [curPlayerTeam].startPosition.Length) ? (IndexOfPlayerPosition) : (Random.Range (0, teamPositions [curPlayerTeam].startPosition.Length));
 		} else {
 			Debug.LogError ("Недостаточно мест в команде!");
 
-			instatiated = false;
+			result = false;
 		}
 
-		return instatiated;
+		return result;
 	}
 
 	void RemoveAllObjects ()

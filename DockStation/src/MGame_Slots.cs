@@ -1097,9 +1097,9 @@ public class MGame_Slots : DockStation.Module
             }
             set
             {
-                bool b = money_ == value;
+                bool unchanged = money_ == value;
                 money_ = value;
-                if (!b)
+                if (!unchanged)
                 {
                     if (onMoneyUpdate != null)
                     {
@@ -1246,7 +1246,7 @@ public class MGame_Slots : DockStation.Module
         }
         set
         {
-            bool b = money_ == value;
+            bool unchanged = money_ == value;
             money_ = value;
 
             string moneyString = money_.ToMoneyFormat();
@@ -1255,7 +1255,7 @@ public class MGame_Slots : DockStation.Module
             {
                 item.text = moneyString;
 
-                if (!b)
+                if (!unchanged)
                 {
                     item.gameObject.AddComponent<PulsSizeUp>();
                 }

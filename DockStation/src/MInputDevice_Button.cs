@@ -52,7 +52,7 @@ public class MInputDevice_Button : MInputDeviceBase, IPointerDownHandler, IPoint
             SetAxisValue(axisName, value);
         }
     }
-    private float tmp;
+    private float velocity;
     private float target;
     void Update()
     {
@@ -64,7 +64,7 @@ public class MInputDevice_Button : MInputDeviceBase, IPointerDownHandler, IPoint
                 value = 0;
                 return;
             }
-            value = Mathf.SmoothDamp(value, target, ref tmp, down ? responseSpeed : returnToCentreSpeed);
+            value = Mathf.SmoothDamp(value, target, ref velocity, down ? responseSpeed : returnToCentreSpeed);
             if (Mathf.Abs(value - target) < 0.01f)
             {
                 value = target;

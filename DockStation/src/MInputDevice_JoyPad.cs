@@ -28,7 +28,7 @@ public class MInputDevice_JoyPad : MInputDeviceBase, IPointerDownHandler, IPoint
         if (!vertical) pos.y = 0;
         rect.anchoredPosition = pos;
         Vector2 value = new Vector2(pos.x / radius, pos.y / radius);
-        onMovie(value);
+        onMove(value);
     }
 
     public void OnPointerDown(PointerEventData eventData)
@@ -50,7 +50,7 @@ public class MInputDevice_JoyPad : MInputDeviceBase, IPointerDownHandler, IPoint
             else
             {
                 rect.anchoredPosition = Vector2.zero;
-                onMovie(Vector2.zero);
+                onMove(Vector2.zero);
             }
         }
         else onEnd();
@@ -65,26 +65,26 @@ public class MInputDevice_JoyPad : MInputDeviceBase, IPointerDownHandler, IPoint
         target = Vector2.zero;
     }
 
-    private Vector2 tmp;
+    private Vector2 velocity;
     private Vector2 target;
     void Update()
     {
         if (!down && autoback && smoothback && smoothGo)
         {
-            rect.anchoredPosition = Vector2.SmoothDamp(rect.anchoredPosition, target, ref tmp, smoothSpeed);
+            rect.anchoredPosition = Vector2.SmoothDamp(rect.anchoredPosition, target, ref velocity, smoothSpeed);
             Vector2 value = new Vector2(rect.anchoredPosition.x / radius, rect.anchoredPosition.y / radius);
-            onMovie(value);
+            onMove(value);
             if (Vector2.Distance(rect.anchoredPosition, target) < 0.01f)
             {
                 rect.anchoredPosition = target;
-                onMovie(target / radius);
+                onMove(target / radius);
                 smoothGo = false;
                 onEnd();
             }
         }
     }
 
-    private void onMovie(Vector2 value)
+    private void onMove(Vector2 value)
     {
         SetAxisValue(axisX, value.x);
         SetAxisValue(axisY, value.y);

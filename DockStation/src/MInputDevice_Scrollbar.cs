@@ -57,7 +57,7 @@ public class MInputDevice_Scrollbar : MInputDeviceBase, IPointerDownHandler, IPo
         }
     }
 
-    private float tmp;
+    private float velocity;
     private float target;
     void Update()
     {
@@ -71,7 +71,7 @@ public class MInputDevice_Scrollbar : MInputDeviceBase, IPointerDownHandler, IPo
                 return;
             }
             float back = (axisBackToValue - axisLowwerValue) / (axisUpperValue - axisLowwerValue);
-            scroll.value = Mathf.SmoothDamp(scroll.value, target, ref tmp, returnToCentreSpeed);
+            scroll.value = Mathf.SmoothDamp(scroll.value, target, ref velocity, returnToCentreSpeed);
             InputHandler(scroll.value);
             if (Mathf.Abs(scroll.value - target) < 0.01f)
             {

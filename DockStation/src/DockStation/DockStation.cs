@@ -21,7 +21,7 @@ namespace DockStation
 		/// <summary>
 		/// Инициализация
 		/// </summary>
-		private static Dock init;
+		private static Dock inst;
 		/// <summary>
 		/// Общий лист со списком всех модулей на борту
 		/// </summary>
@@ -38,17 +38,17 @@ namespace DockStation
 		public static void RegistrateModule(Module module)
 		{
 			// Modules destroyed with an earlier scene are dropped, so lookups find the new ones.
-			init.lstModules.RemoveAll(item => item == null);
+			inst.lstModules.RemoveAll(item => item == null);
 			// Rejects the same instance twice, but a second instance of an already registered type
 			// is accepted.
-			if(init.lstModules.Contains(module))
+			if(inst.lstModules.Contains(module))
 			{
 				Debug.LogError("Module " + module.Name + " is alredy registered!");
 				return;
 			}
-			init.lstModules.Add(module);
-			if (init.bLaunched)
-				init.lstLateModules.Add(module);
+			inst.lstModules.Add(module);
+			if (inst.bLaunched)
+				inst.lstLateModules.Add(module);
 		}
 		/// <summary>
 		/// Проверка есть ли модуль на борту
@@ -57,7 +57,7 @@ namespace DockStation
 		/// <returns></returns>
 		public static bool CheckModuleOnBoard(System.Type moduleType)
 		{
-			foreach (var item in init.lstModules)
+			foreach (var item in inst.lstModules)
 			{
 				// Compares exact types, so a subclass does not count as its base module.
 				if (item.GetType() == moduleType)
@@ -72,12 +72,12 @@ namespace DockStation
 		{
 			// A second Dock, for example one in a newly loaded scene, destroys its own object and
 			// leaves the surviving first Dock in place.
-			if (init != null && init != this)
+			if (inst != null && inst != this)
 			{
 				Destroy(gameObject);
 				return;
 			}
-			init = this;
+			inst = this;
 			DontDestroyOnLoad(gameObject);
 			InitializeDock();
 		}
@@ -155,7 +155,7 @@ namespace DockStation
 			// Gives the first registered module of exactly type T, or the default of T (null for
 			// classes) when there is none.
 			T result = default(T);
-			foreach (var item in init.lstModules)
+			foreach (var item in inst.lstModules)
 			{
 				if (item.GetType() == typeof(T))
 				{
@@ -174,7 +174,7 @@ namespace DockStation
 		public static object GetModule(System.Type moduleType)
 		{
 			object result = null;
-			foreach (var item in init.lstModules)
+			foreach (var item in inst.lstModules)
 			{
 				if (item.GetType() == moduleType)
 				{
