@@ -165,12 +165,12 @@ public class MGame_CarsFootball : MGame
 
 	void CreateAndSetObjects ()
 	{
-		ball = Instantiate (prefBall, posStartBall.position, Random.rotation) as GameObject;
+		ball = Instantiate (prefBall, posStartBall.position, Random.rotation);
 		ball.GetComponent<Game_CarsFootball.Ball> ().SetGoalCallback (Goal);
 
 		for (int t = 0; t < teamPositions.Length; t++) {
 			for (int p = 0; p < teamPositions [t].startPosition.Length; p++) {
-				GameObject curObj = Instantiate ((t == curPlayerTeam && p == curPlayerPosIndex) ? (prefCarPlayer) : (prefCarAI), teamPositions [t].startPosition [p].position, teamPositions [t].startPosition [p].rotation) as GameObject;
+				GameObject curObj = Instantiate ((t == curPlayerTeam && p == curPlayerPosIndex) ? (prefCarPlayer) : (prefCarAI), teamPositions [t].startPosition [p].position, teamPositions [t].startPosition [p].rotation);
 				curObj.GetComponent<MGame_CarsFootball_TeamUnit> ().SetTeamSkinmaterial (teamAtribute [t]);
 
 				if (t == curPlayerTeam && p == curPlayerPosIndex) {

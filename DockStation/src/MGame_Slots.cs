@@ -200,7 +200,7 @@ public class MGame_Slots : DockStation.Module
             switch (betType)
             {
                 case BetType.BetForAll:
-                    betPerLine = Mathf.RoundToInt((float)bet / (float)lines);
+                    betPerLine = Mathf.RoundToInt((float)bet / lines);
                     break;
                 case BetType.BetPerLine:
                     betPerLine = bet;
@@ -332,9 +332,7 @@ public class MGame_Slots : DockStation.Module
 
         public Sprite GetSpriteForBadgeType(BadgeType badgeType)
         {
-            Sprite s = null;
-            s = dicBadgeSprites[badgeType][UnityEngine.Random.Range(0, dicBadgeSprites[badgeType].Count)];
-            return s;
+            return dicBadgeSprites[badgeType][UnityEngine.Random.Range(0, dicBadgeSprites[badgeType].Count)];
         }
 
         public void CalculateWin()
@@ -491,9 +489,7 @@ public class MGame_Slots : DockStation.Module
                                 workHeavyWin = true;
                             }
 
-                            int collectWin = 0;
-
-                            collectWin = Rules.CalculateCollectionWin(betPerLine, totalCollect, curCollection.type);
+                            int collectWin = Rules.CalculateCollectionWin(betPerLine, totalCollect, curCollection.type);
                             cycleWin += collectWin;
 
                             if (isDebug)
@@ -1931,7 +1927,7 @@ public class MGame_Slots : DockStation.Module
         {
             print("=========   =====  ===== >   hide");
             mEffector.RemoveEffect(idRedWinLine_Show);
-            int idAnim = mEffector.AddEffect(param.tsmRedWinLine.gameObject, param.redWinLineHideAnimationEffect);
+            mEffector.AddEffect(param.tsmRedWinLine.gameObject, param.redWinLineHideAnimationEffect);
         }
 
         public void Roulette_RedWinLine_SetZero()

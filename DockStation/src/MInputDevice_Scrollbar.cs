@@ -70,7 +70,6 @@ public class MInputDevice_Scrollbar : MInputDeviceBase, IPointerDownHandler, IPo
                 InputHandler(scroll.value);
                 return;
             }
-            float back = (axisBackToValue - axisLowwerValue) / (axisUpperValue - axisLowwerValue);
             scroll.value = Mathf.SmoothDamp(scroll.value, target, ref velocity, returnToCentreSpeed);
             InputHandler(scroll.value);
             if (Mathf.Abs(scroll.value - target) < 0.01f)

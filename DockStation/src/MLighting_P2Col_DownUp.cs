@@ -20,7 +20,7 @@ public class MLighting_P2Col_DownUp : MLighting_Program
     private int half;
 
     public enum Direction {Down, Up, DownUp, UpDown}
-    private MLighting_P2Col_DownUp.Direction direction;
+    private Direction direction;
 
     protected override IEnumerator MainLoop()
     {

@@ -14,7 +14,7 @@ public static class MyExtensions
         var str = value.ToString();
         if (str == null) return str;
 
-        var mass = (str.ToString()).ToCharArray();
+        var mass = str.ToCharArray();
 
         var sb = new StringBuilder();
         int count = 0;

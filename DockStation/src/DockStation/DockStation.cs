@@ -226,13 +226,11 @@ namespace DockStation
 
 		public static string ToTimeFormat(this float time)
 		{
-			string result = null;
 			// Example: 125.7 gives 2 minutes and 5 seconds, formatted as "02 : 05"; fractions of a
 			// second are dropped.
 			int minRaw = (int)(time / 60f);
 			int secRaw = (int)(time % 60f);
-			result = ((minRaw < 10) ? "0" : string.Empty) + minRaw + " : " + ((secRaw < 10) ? "0" : string.Empty) + secRaw;
-			return result;
+			return ((minRaw < 10) ? "0" : string.Empty) + minRaw + " : " + ((secRaw < 10) ? "0" : string.Empty) + secRaw;
 		}
 	}
 }
